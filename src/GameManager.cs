@@ -380,7 +380,7 @@ public class GameManager : MonoBehaviour
         game.Add("highstage", 1);
         game.Add("music", 1);
         game.Add("effect", 1);
-        game.Add("goldnum", 123456);
+        game.Add("goldnum", 0);
         game.Add("Launguage", (int)Launguage);
 
         currentstage = getGame("currentstage");
@@ -634,7 +634,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            return 666;
+            return 0;
         }
     }
     public void addPvpitems(string item, long _value, bool save = true)
@@ -773,7 +773,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    public void showAchievmentPopup(string details, bool pause)
+    public void showAchievmentPopup(string details, bool pause = false)
     {
         TimerStart(3f,delegate {
             if (pause)

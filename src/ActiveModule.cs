@@ -1,0 +1,5 @@
+public enum ActiveModule
+{
+	Room,
+	World
+}

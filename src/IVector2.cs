@@ -1,0 +1,12 @@
+public struct IVector2
+{
+	public int x;
+
+	public int y;
+
+	public IVector2(int x, int y)
+	{
+		this.x = x;
+		this.y = y;
+	}
+}

@@ -1,0 +1,8 @@
+public class lootParam
+{
+	public float chance;
+
+	public float min;
+
+	public float max;
+}

@@ -1,0 +1,6 @@
+public class tileParam
+{
+	public string scene;
+
+	public string label;
+}
