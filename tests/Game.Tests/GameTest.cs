@@ -18,7 +18,7 @@ public abstract class GameTest : IDisposable
 		Host.Reset(dataDir, 1);
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		Host.Reset(dataDir);
 		Directory.Delete(dataDir, true);
