@@ -5,8 +5,6 @@ using UnityEngine;
 
 public static class Scenes
 {
-	static readonly string[] perkNames = { "boxer", "martial artist", "unarmed master", "barbarian", "slow metabolism", "desert rat", "evasive", "mind reading", "stealthy", "insight", "scout" };
-
 	public static void Register()
 	{
 		Host.Scenes["Title"] = Title;
@@ -170,7 +168,7 @@ public static class Scenes
 		Btn(s.tutorialpopup.transform.Find("child").gameObject, "close", sg, "tutorialInactive", "close");
 		GameObject perks = Node(Table(ScrollPanel(s.tutorialpopup).gameObject, "Table").gameObject, "perks");
 		GameObject pc = Table(perks, "child").gameObject;
-		foreach (string p in perkNames)
+		foreach (string p in PathTap.Perks.Keys)
 		{
 			Label(pc, p, p);
 		}
