@@ -87,8 +87,8 @@ public class World : MonoBehaviour
 	// title, enemy, "health damage attackDelay hit", loot, "nearest farthest" ring from the village.
 	private static readonly string[][] ENCOUNTER_ROWS = new string[][]
 	{
-		new string[] { "A Snarling Beast", "snarling beast", "5 1 1 0.8", "fur:1:1:3,teeth:0.5:1:2,cured meat:0.5:1:2", "0 6" },
-		new string[] { "A Gaunt Man", "shivering man", "6 2 2 0.8", "cloth:0.8:1:3,teeth:0.5:1:2,medicine:0.2:1:1", "0 6" },
+		new string[] { "A Snarling Beast", "snarling beast", "5 1 2 0.7", "fur:1:1:3,teeth:0.5:1:2,cured meat:0.5:1:2", "0 6" },
+		new string[] { "A Gaunt Man", "shivering man", "6 1 2 0.7", "cloth:0.8:1:3,teeth:0.5:1:2,medicine:0.2:1:1", "0 6" },
 		new string[] { "A Goblin", "goblin", "10 3 2 0.8", "fur:0.8:1:4,cured meat:0.6:1:3,bone spear:0.1:1:1", "4 11" },
 		new string[] { "A Scavenger", "scavenger", "12 3 2 0.8", "cloth:0.8:1:3,bullets:0.5:1:5,torch:0.5:1:2", "4 11" },
 		new string[] { "A Werwolf", "werwolf", "20 5 2 0.8", "fur:1:3:6,teeth:0.8:2:4,cured meat:0.5:1:3", "9 15" },
