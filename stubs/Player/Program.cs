@@ -10,6 +10,7 @@ public static class Program
 	{
 		Console.OutputEncoding = Encoding.UTF8;
 		string scene = "Title", data = null, seedText = Environment.GetEnvironmentVariable("GAME_SEED");
+		bool debug = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length)
@@ -19,6 +20,10 @@ public static class Program
 			else if (args[i] == "--seed" && i + 1 < args.Length)
 			{
 				seedText = args[++i];
+			}
+			else if (args[i] == "--debug")
+			{
+				debug = true;
 			}
 			else
 			{
@@ -35,6 +40,15 @@ public static class Program
 		if (seed.HasValue)
 		{
 			UnityEngine.Random.InitState(seed.Value);
+		}
+		if (debug)
+		{
+			// As the inspector's tick does: the field is set before the GameManager's Awake.
+			GameObject gm = new GameObject("GameManager");
+			gm.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(gm);
+			gm.AddComponent<GameManager>().debugMode = true;
+			gm.SetActive(true);
 		}
 		Host.LoadScene(scene);
 		Host.Run(1f);
@@ -85,11 +99,20 @@ public static class Program
 		case "show":
 			Console.Write(Show());
 			break;
+		case "native":
+			// The Android side's UnitySendMessage; purchases are answered by the billing stand-in alone.
+			if (arg.StartsWith("BILLING|", StringComparison.Ordinal) && arg != "BILLING|error")
+			{
+				Console.WriteLine("refused: purchases are answered by the billing stand-in, always unpaid");
+				break;
+			}
+			GameObject.Find("GameManager")?.SendMessage("FromNative", arg);
+			break;
 		case "quit":
 			Application.Quit();
 			return false;
 		default:
-			Console.WriteLine("unknown command: " + cmd + " (click PATH, key KEYCODE, type PATH TEXT, wait SECONDS, show, quit)");
+			Console.WriteLine("unknown command: " + cmd + " (click PATH, key KEYCODE, type PATH TEXT, wait SECONDS, native MESSAGE, show, quit)");
 			break;
 		}
 		return true;

@@ -353,6 +353,19 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void Hit_PlaysTheWeaponsEffect_WhichEndsItselfWhenItsParticlesFinish()
+	{
+		Enter();
+		Fight();
+		Hit();
+		Host.Run(0.2f);
+		Assert.True(Shown("battle/enemy/fists"));
+		Host.Run(1.5f);
+		Assert.False(Shown("battle/enemy/fists"));
+		Assert.NotNull(Host.Find("battle/enemy"));
+	}
+
+	[Fact]
 	public void Damage_BarbarianRaisesMeleeOnly()
 	{
 		GM.addOutfit("iron sword", 1);
