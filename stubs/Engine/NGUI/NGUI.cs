@@ -119,8 +119,8 @@ public static class NGUIMath
 			Vector3 pos = Vector3.zero, scale = Vector3.one;
 			for (Transform c = w.transform; c != null && c != t; c = c.parent)
 			{
-				pos = c.localPosition + new Vector3(pos.x * c.localScale.x, pos.y * c.localScale.y, pos.z * c.localScale.z);
-				scale = new Vector3(scale.x * c.localScale.x, scale.y * c.localScale.y, scale.z * c.localScale.z);
+				pos = c.localPosition + Vector3.Scale(pos, c.localScale);
+				scale = Vector3.Scale(scale, c.localScale);
 			}
 			Vector3 half = new Vector3(w.width * scale.x / 2f, w.height * scale.y / 2f, 0f);
 			Vector3 lo = pos - half, hi = pos + half;

@@ -59,10 +59,7 @@ namespace UnityEngine
 			if (!found) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return r is IEnumerator e ? StartCoroutine(e) : null;
 		}
-		public void StopAllCoroutines()
-		{
-			foreach (var c in Engine.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
-		}
+		public void StopAllCoroutines() => Engine.StopRoutines(this);
 	}
 
 	public class YieldInstruction { }

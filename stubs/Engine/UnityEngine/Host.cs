@@ -1,7 +1,6 @@
 // Stand-in only (not in Unity): the host that plays Unity's player part for this project — scenes, frames, keys, clicks, the event log.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 
 namespace UnityEngine
@@ -42,7 +41,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Events.Clear();
 			Errors.Clear();
-			Application.persistentDataPath = dataPath ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "save");
+			Application.persistentDataPath = dataPath;
 			PlayerPrefs.Clear();
 			if (seed.HasValue) Random.InitState(seed.Value);
 			foreach (var h in ResetHooks.ToArray()) h();
