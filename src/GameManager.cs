@@ -477,8 +477,6 @@ public class GameManager : MonoBehaviour
         {
             game.Add(item, _value);
         }
-        EncryptedPlayerPrefs.SetString("game", Json.Serialize(game));
-        PlayerPrefs.Save();
         if (item == "population")
         {
             if (game[item] < 0)
@@ -488,6 +486,8 @@ public class GameManager : MonoBehaviour
             SpongeUtils.BroadcastAll("updateWorkersBroadCast");
             SpongeUtils.BroadcastAll("updateStoresView", "village");
         }
+        EncryptedPlayerPrefs.SetString("game", Json.Serialize(game));
+        PlayerPrefs.Save();
 
     }
     public void setGame(string item, long _value)
@@ -500,7 +500,6 @@ public class GameManager : MonoBehaviour
         {
             game.Add(item, _value);
         }
-        EncryptedPlayerPrefs.SetString("game", Json.Serialize(game));
         if (item == "population")
         {
             if (game[item] < 0)
@@ -510,6 +509,7 @@ public class GameManager : MonoBehaviour
             SpongeUtils.BroadcastAll("updateWorkersBroadCast");
             SpongeUtils.BroadcastAll("updateStoresView", "village");
         }
+        EncryptedPlayerPrefs.SetString("game", Json.Serialize(game));
     }
     public void addStore(string item, float _value)
     {
@@ -583,7 +583,7 @@ public class GameManager : MonoBehaviour
                 {
                     if (stolen.ContainsKey(item.Key))
                     {
-                        stolen[item.Key] = curstore;
+                        stolen[item.Key] += curstore;
                     }
                     else
                     {

@@ -1435,7 +1435,7 @@ public class WorldScene : World
 	private void buttonClick(GameObject g)
 	{
 		Buttons eventBtn = g.GetComponent<NGUIBtn>().eventBtn;
-		// Costs are checked and taken one key at a time. The shortage popup fills up to four
+		// Every cost is checked before any is taken. The shortage popup fills up to four
 		// "good" slots.
 		if (eventBtn.cost != null)
 		{
@@ -1483,6 +1483,9 @@ public class WorldScene : World
 					component2.height = 250 + (int)NGUIMath.CalculateRelativeWidgetBounds(componentInChildren.transform).size.y;
 					return;
 				}
+			}
+			foreach (string key in eventBtn.cost.Keys)
+			{
 				GameManager.Instance.addOutfit(key, -eventBtn.cost[key], false);
 			}
 			updateSupplies();

@@ -72,6 +72,9 @@ public class GameManagerTests : GameTest
 		Assert.Equal(3f, GM.stolen["fur"]);
 		Assert.False(GM.stolen.ContainsKey("iron"));
 		Assert.Contains("\"fur\":3", EncryptedPlayerPrefs.GetString("stolen", ""));
+		GM.addStore("fur", 2);
+		GM.addStolen(new Dictionary<string, float> { { "fur", -5 } });
+		Assert.Equal(5f, GM.stolen["fur"]);
 	}
 
 	[Fact]

@@ -526,6 +526,18 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void Landmark_EnterCost_TakesNothingWhenOneOfTwoCostsIsLacking()
+	{
+		Enter();
+		W.Setpieces["cave"].scenes["start"].buttons["go in"].cost = new Dictionary<string, long> { { "torch", 1L }, { "medicine", 1L } };
+		GM.addOutfit("torch", 1);
+		Step("V");
+		Ev("go in");
+		Assert.Equal("1", Text("lackofcost/Child/Table/medicine/Num"));
+		Assert.Equal(1, GM.getOutfit("torch"));
+	}
+
+	[Fact]
 	public void Landmark_ContinueRollsTheNextScene()
 	{
 		Enter();
