@@ -49,6 +49,7 @@ public class Splash : MonoBehaviour {
 	public UILabel GoldNum;
 	public GameObject CouponTable;
 	public UIInput codeInput;
+	bool exportFailed;
 	void Awake(){
 		Mask_ani.SetActive (true);
 		// The Reset button appears only once a run exists, marked by the "start" key.
@@ -437,6 +438,7 @@ public class Splash : MonoBehaviour {
 		p.objectdestoy = true;
 	}
 	IEnumerator saveDataToServer(){
+		exportFailed = false;
 		Dictionary<string,object> post = new Dictionary<string, object> ();
 		Dictionary<string,object> Data = new Dictionary<string, object> ();
 		// Missing entries default to "{}", so all nine keys are always present in the first
@@ -452,11 +454,11 @@ public class Splash : MonoBehaviour {
 		Data.Add("pvpitems", EncryptedPlayerPrefs.GetString("pvpitems","{}"));
 		
 		post.Add("Data",Data);
-		GameManager.Instance.POST("https://" + GameManager.Instance.PlayfabTitleId + ".playfabapi.com/Client/UpdateUserData",post,null,true,null); 
+		yield return GameManager.Instance.POST("https://" + GameManager.Instance.PlayfabTitleId + ".playfabapi.com/Client/UpdateUserData",post,null,true,exportError); 
 		yield return new WaitForSeconds(0.01f);
 		// Maps 1 to 20 are sent one request each, and only when the stored map text is longer than
 		// 10 characters. Map 20 is always sent because only its response triggers the success
-		// message.
+		// message, which shows only when no earlier request has failed.
 		for(int i=1;i<21;i++){
 			string mapdata = EncryptedPlayerPrefs.GetString("map"+i,"[]");
 			if(mapdata.Length > 10 || i == 20){
@@ -466,7 +468,7 @@ public class Splash : MonoBehaviour {
 				Data.Add("mask"+i,EncryptedPlayerPrefs.GetString("mask"+i,"[]"));
 				post.Add("Data",Data);
 				if(i<20){
-					GameManager.Instance.POST("https://" + GameManager.Instance.PlayfabTitleId + ".playfabapi.com/Client/UpdateUserData",post,null,true,null); 
+					yield return GameManager.Instance.POST("https://" + GameManager.Instance.PlayfabTitleId + ".playfabapi.com/Client/UpdateUserData",post,null,true,exportError); 
 				}else{
 					GameManager.Instance.POST("https://" + GameManager.Instance.PlayfabTitleId + ".playfabapi.com/Client/UpdateUserData",post,wwwExportRecieved,true,null); 
 				}
@@ -474,10 +476,13 @@ public class Splash : MonoBehaviour {
 			}
 		}
 	}
+	void exportError(string text){
+		exportFailed = true;
+	}
 	void wwwExportRecieved(string text){
 		Dictionary<string, object> result =Json.Deserialize(text) as Dictionary<string, object> ;
 		int code = (int)((long)result["code"]);
-		if (code == 200) {
+		if (code == 200 && !exportFailed) {
 			couponError(GameManager.Instance.getString("save"));
 		}
 	}
