@@ -11,8 +11,8 @@ using System.Text;
 public class GameManager : MonoBehaviour
 {
 
-    Dictionary<string, string> launguage = new Dictionary<string, string>();
-    List<string> supportlaunguage = new List<string>() {"Chinese","French","German","Italian","Japanese","Korean","Norwegian","Polish","Portuguese","Russian","Spanish","Swedish","Turkish","Ukrainian","Vietnamese","Hungarian","Indonesian"};
+    Dictionary<string, string> translations = new Dictionary<string, string>();
+    List<string> supportedLanguages = new List<string>() {"Chinese","French","German","Italian","Japanese","Korean","Norwegian","Polish","Portuguese","Russian","Spanish","Swedish","Turkish","Ukrainian","Vietnamese","Hungarian","Indonesian"};
 
     #region SYSTEM_MENTS
     public Dictionary<string, long> game = new Dictionary<string, long>();
@@ -171,9 +171,9 @@ public class GameManager : MonoBehaviour
     public long getNumGatherers()
     {
         long num = getGame("population");
-        foreach (KeyValuePair<string, long> KeyPair in workers)
+        foreach (long count in workers.Values)
         {
-            num -= workers[KeyPair.Key];
+            num -= count;
         }
         return num;
     }
@@ -199,9 +199,7 @@ public class GameManager : MonoBehaviour
     }
     public void getInitValue(bool realInit)
     {
-        Dictionary<string, object> deserializedData = new Dictionary<string, object>();
-
-        deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("game", "{}")) as Dictionary<string, object>;
+        Dictionary<string, object> deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("game", "{}")) as Dictionary<string, object>;
         game.Clear();
         foreach (string key in deserializedData.Keys)
         {
@@ -238,25 +236,25 @@ public class GameManager : MonoBehaviour
         buildings.Clear();
         foreach (string key in deserializedData.Keys)
         {
-            buildings.Add(key, (int)(long)deserializedData[key]);
+            buildings.Add(key, (long)deserializedData[key]);
         }
         deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("perks", "{}")) as Dictionary<string, object>;
         perks.Clear();
         foreach (string key in deserializedData.Keys)
         {
-            perks.Add(key, (int)(long)deserializedData[key]);
+            perks.Add(key, (long)deserializedData[key]);
         }
         deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("workers", "{}")) as Dictionary<string, object>;
         workers.Clear();
         foreach (string key in deserializedData.Keys)
         {
-            workers.Add(key, (int)(long)deserializedData[key]);
+            workers.Add(key, (long)deserializedData[key]);
         }
         deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("character", "{}")) as Dictionary<string, object>;
         character.Clear();
         foreach (string key in deserializedData.Keys)
         {
-            character.Add(key, (int)(long)deserializedData[key]);
+            character.Add(key, (long)deserializedData[key]);
         }
         deserializedData = Json.Deserialize(EncryptedPlayerPrefs.GetString("outfit", "{}")) as Dictionary<string, object>;
         outfit.Clear();
@@ -297,7 +295,7 @@ public class GameManager : MonoBehaviour
         if (!game.ContainsKey("Launguage"))
         {
 
-            if (supportlaunguage.Contains(Application.systemLanguage.ToString()))
+            if (supportedLanguages.Contains(Application.systemLanguage.ToString()))
             {
                 Launguage = Application.systemLanguage;
             }
@@ -319,14 +317,14 @@ public class GameManager : MonoBehaviour
         }
         if (realInit)
         {
-            BgAudio = gameObject.AddComponent<AudioSource>() as AudioSource;
+            BgAudio = gameObject.AddComponent<AudioSource>();
             BgAudio.loop = true;
             EffectAudios = new AudioSource[5];
             for (int i = 0; i < EffectAudios.Length; i++)
             {
                 GameObject g = new GameObject("EffectAudio");
                 g.transform.parent = gameObject.transform;
-                EffectAudios[i] = g.AddComponent<AudioSource>() as AudioSource;
+                EffectAudios[i] = g.AddComponent<AudioSource>();
             }
             btnSound = Resources.Load("Sounds/button", typeof(AudioClip)) as AudioClip;
         }
@@ -560,23 +558,23 @@ public class GameManager : MonoBehaviour
         SpongeUtils.BroadcastAll("notify", getString(PathTap.Perks[item]["notify"]));
         EncryptedPlayerPrefs.SetString("perks", Json.Serialize(perks));
     }
-    public void addStolen(Dictionary<string, float> Stolen)
+    public void addStolen(Dictionary<string, float> taken)
     {
-        foreach (KeyValuePair<string, float> item in Stolen)
+        foreach (KeyValuePair<string, float> item in taken)
         {
             if (stores.ContainsKey(item.Key))
             {
                 float curstore = stores[item.Key];
-                if (curstore >= -Stolen[item.Key])
+                if (curstore >= -item.Value)
                 {
-                    stores[item.Key] = curstore + Stolen[item.Key];
+                    stores[item.Key] = curstore + item.Value;
                     if (stolen.ContainsKey(item.Key))
                     {
-                        stolen[item.Key] -= Stolen[item.Key];
+                        stolen[item.Key] -= item.Value;
                     }
                     else
                     {
-                        stolen.Add(item.Key, -Stolen[item.Key]);
+                        stolen.Add(item.Key, -item.Value);
                     }
                 }
                 else
@@ -692,13 +690,13 @@ public class GameManager : MonoBehaviour
 
     public void lanuageInit()
     {
-        launguage.Clear();
+        translations.Clear();
         if (Launguage != SystemLanguage.English)
         {
-            string LaunguageName = Launguage.ToString();
-            if (LaunguageName == "Hugarian")
+            string languageName = Launguage.ToString();
+            if (languageName == "Hugarian")
             {
-                LaunguageName = "Hungarian";
+                languageName = "Hungarian";
             }
 
             string internalDataPath = "Text/localization";
@@ -711,19 +709,10 @@ public class GameManager : MonoBehaviour
                 if (textReader.NodeType == XmlNodeType.Element)
                 {
 
-                    string content = textReader.GetAttribute(LaunguageName);
+                    string content = textReader.GetAttribute(languageName);
                     if (content != null)
                     {
-                        try
-                        {
-                            launguage.Add(textReader.GetAttribute("English"), content);
-                        }
-                        catch (Exception)
-                        {
-                            throw;
-                        }
-
-
+                        translations.Add(textReader.GetAttribute("English"), content);
                     }
 
                 }
@@ -732,13 +721,13 @@ public class GameManager : MonoBehaviour
     }
     public string getString(string en)
     {
-        if (Launguage == SystemLanguage.English || !launguage.ContainsKey(en))
+        if (Launguage == SystemLanguage.English || !translations.ContainsKey(en))
         {
             return en;
         }
         else
         {
-            return launguage[en];
+            return translations[en];
         }
     }
 
@@ -749,8 +738,8 @@ public class GameManager : MonoBehaviour
     }
     public void showRatingPopup()
     {
-        GameObject alermPanel = GameObject.Find("ratingPopUp");
-        if (alermPanel == null)
+        GameObject ratingPanel = GameObject.Find("ratingPopUp");
+        if (ratingPanel == null)
         {
             GameObject t = (GameObject)Instantiate(Resources.Load("Prefabs/ratingPopUp"));
             t.name = "ratingPopUp";
@@ -769,7 +758,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            Destroy(alermPanel);
+            Destroy(ratingPanel);
         }
     }
 
@@ -964,7 +953,7 @@ public class GameManager : MonoBehaviour
 
 
 
-        WWW www = new WWW(url, Encoding.UTF8.GetBytes(text), headerValue) as WWW;
+        WWW www = new WWW(url, Encoding.UTF8.GetBytes(text), headerValue);
         StartCoroutine(WaitForRequest(www, _wwwTextReceiver, func));
         return www;
     }
@@ -984,7 +973,7 @@ public class GameManager : MonoBehaviour
         headerValue.Add("X-SecretKey", "<PLAYFAB_SECRET_KEY>");
 
 
-        WWW www = new WWW(url, Encoding.UTF8.GetBytes(text), headerValue) as WWW;
+        WWW www = new WWW(url, Encoding.UTF8.GetBytes(text), headerValue);
         StartCoroutine(WaitForRequest(www, _wwwTextReceiver, func));
         return www;
     }
@@ -1012,9 +1001,9 @@ public class GameManager : MonoBehaviour
     {
         Dictionary<string, object> data = Json.Deserialize(text) as Dictionary<string, object>;
 
-        int ReCode = (int)(long)data["code"];
+        int code = (int)(long)data["code"];
 
-        if (ReCode == 200)
+        if (code == 200)
         {
             Dictionary<string, object> _data = data["data"] as Dictionary<string, object>;
             SessionTicket = (string)_data["SessionTicket"];
@@ -1026,14 +1015,14 @@ public class GameManager : MonoBehaviour
     {
         Dictionary<string, object> data = Json.Deserialize(text) as Dictionary<string, object>;
 
-        int ReCode = (int)(long)data["code"];
+        int code = (int)(long)data["code"];
 
-        if (ReCode == 200)
+        if (code == 200)
         {
             Dictionary<string, object> _data = data["data"] as Dictionary<string, object>;
-            Dictionary<string, object> _data2 = _data["Data"] as Dictionary<string, object>;
+            Dictionary<string, object> userData = _data["Data"] as Dictionary<string, object>;
 
-            string status = (string)_data2["coupon"];
+            string status = (string)userData["coupon"];
             if(status == "1")
             {
                 showCoupon = true;
