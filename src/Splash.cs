@@ -21,7 +21,7 @@ public class Splash : MonoBehaviour {
 	public GameObject remove_ad_btn;
 	public Loading loading;
 
-	Dictionary<string,string> supportlaunguage = new Dictionary<string, string>{
+	Dictionary<string,string> languageNames = new Dictionary<string, string>{
 		{"English","english"},
 		{"Chinese","简体中文"},
 		{"French","français"},
@@ -42,8 +42,8 @@ public class Splash : MonoBehaviour {
 		{"Indonesian","Bahasa Indonesia"},
 	};
 	
-	public UnityEngine.Sprite SoundOn;
-	public UnityEngine.Sprite SoundOff;
+	public Sprite SoundOn;
+	public Sprite SoundOff;
 	public UI2DSprite music2DSprite;
 	public UI2DSprite effect2DSprite;
 	public UILabel GoldNum;
@@ -59,11 +59,7 @@ public class Splash : MonoBehaviour {
 			Reset_btn.SetActive (true);
 		}
 		if (GameManager.Instance.debugMode) {
-			if(GameManager.Instance.debugMode){
-				DebugText.text = "On";
-			}else{
-				DebugText.text = "Off";
-			}
+			DebugText.text = "On";
 			DebugObject.SetActive (true);
 			World.SetActive (true);
 			Space.SetActive (true);
@@ -161,13 +157,9 @@ public class Splash : MonoBehaviour {
 					
 				// The store values are copied before resetValue runs, so they can be saved
 				// afterwards under "previousstores".
-				Dictionary<string,float> ps = new Dictionary<string, float>(GameManager.Instance.stores);
-				bool ad = false;
-				if(GameManager.Instance.getGame("removeadd")>0){
-					ad =true;
-				}
+				Dictionary<string,float> previousStores = new Dictionary<string, float>(GameManager.Instance.stores);
 				GameManager.Instance.resetValue ();
-				EncryptedPlayerPrefs.SetString("previousstores",Json.Serialize(ps));
+				EncryptedPlayerPrefs.SetString("previousstores",Json.Serialize(previousStores));
 				// Gold is written back only when positive; otherwise the reset value stays.
 				if(gold>0){
 					GameManager.Instance.addGame("goldnum",gold);
@@ -198,10 +190,10 @@ public class Splash : MonoBehaviour {
 		case "Settings":
 			settingPopup.SetActive(true);
 			GoldNum.text = GameManager.Instance.getGame("goldnum").ToString();
-			UIPanel Subpanel =settingPopup.transform.Find("child/menu/SubPanel").GetComponent<UIPanel>();
+			UIPanel settingSubpanel =settingPopup.transform.Find("child/menu/SubPanel").GetComponent<UIPanel>();
 			// The scroll panel is reset to the same offset and position each time the popup opens.
-			Subpanel.clipOffset = new Vector2(0,-344);
-			Subpanel.transform.localPosition =Vector3.zero;
+			settingSubpanel.clipOffset = new Vector2(0,-344);
+			settingSubpanel.transform.localPosition =Vector3.zero;
 			if(GameManager.Instance.getGame("music")>0){
 				music2DSprite.sprite2D = SoundOn;
 			}else{
@@ -212,40 +204,40 @@ public class Splash : MonoBehaviour {
 			}else{
 				effect2DSprite.sprite2D = SoundOff;
 			}
-			string la = GameManager.Instance.Launguage.ToString();
+			string languageName = GameManager.Instance.Launguage.ToString();
 			// The enum name "Hugarian" is mapped to the dictionary key "Hungarian". Any language
 			// not listed as a key throws KeyNotFoundException.
-			if(la =="Hugarian"){
-				la ="Hungarian";
+			if(languageName =="Hugarian"){
+				languageName ="Hungarian";
 			}
 			
-			Launguagetext.text = supportlaunguage[la];
-			Subpanel.transform.Find("Table").GetComponent<UITable>().Reposition();
+			Launguagetext.text = languageNames[languageName];
+			settingSubpanel.transform.Find("Table").GetComponent<UITable>().Reposition();
 			break;
 		case "tutorial":
 			tutorialpopup.SetActive(true);
-			UIPanel Subpanel2 =tutorialpopup.transform.Find("child/menu/SubPanel").GetComponent<UIPanel>();
-			Subpanel2.clipOffset = new Vector2(0,-344);
-			Subpanel2.transform.localPosition =Vector3.zero;
-			Transform tutoperks = Subpanel2.transform.Find("Table/perks/child");
+			UIPanel tutorialSubpanel =tutorialpopup.transform.Find("child/menu/SubPanel").GetComponent<UIPanel>();
+			tutorialSubpanel.clipOffset = new Vector2(0,-344);
+			tutorialSubpanel.transform.localPosition =Vector3.zero;
+			Transform perkLabels = tutorialSubpanel.transform.Find("Table/perks/child");
 			// Each child's name is both the localization key and the key into PathTap.Perks. The
 			// tables are repositioned afterwards because the label sizes change with the new text.
-			foreach(Transform t in tutoperks){
+			foreach(Transform t in perkLabels){
 				t.GetComponent<UILabel>().text = 
 					string.Format("[db3311]{0} : \n[ffffff]{1}",GameManager.Instance.getString(t.gameObject.name), 
 				              GameManager.Instance.getString(PathTap.Perks[t.gameObject.name]["desc"]));
 			}
-			UITable[] TableList = tutoperks.GetComponentsInChildren<UITable>();
-			foreach(UITable t in TableList){
+			UITable[] tables = perkLabels.GetComponentsInChildren<UITable>();
+			foreach(UITable t in tables){
 				t.Reposition();
 			}
 			break;
 		case "shop":
-			GameObject g2 = (GameObject)Instantiate(Resources.Load("Prefabs/Shop_Popup"));
-			g2.name = "Shop_Popup";
-			g2.transform.parent = transform;
-			g2.transform.localPosition = new Vector3(0,0,-20);
-			g2.transform.localScale = new Vector3(1,1,1);
+			GameObject shop = (GameObject)Instantiate(Resources.Load("Prefabs/Shop_Popup"));
+			shop.name = "Shop_Popup";
+			shop.transform.parent = transform;
+			shop.transform.localPosition = new Vector3(0,0,-20);
+			shop.transform.localScale = Vector3.one;
 			break;
 		case "achivement":
 			GameManager.Instance.ToMobileNative("achievements",string.Empty);
@@ -336,15 +328,15 @@ public class Splash : MonoBehaviour {
 		// This scans the first 40 SystemLanguage values for one whose name matches the button. If
 		// none matches, the current language is kept but still saved and the scene reloads.
 		for(int i=0;i< 40;i++){
-			UnityEngine.SystemLanguage sl = (UnityEngine.SystemLanguage)i;
-			string str = sl.ToString();
+			SystemLanguage language = (SystemLanguage)i;
+			string str = language.ToString();
 			// The same name mapping as in the settings lookup, so the "Hungarian" button finds its
 			// enum value.
 			if(str=="Hugarian"){
 				str="Hungarian";
 			}
 			if(str == obj.transform.name ){
-				GameManager.Instance.Launguage = sl;
+				GameManager.Instance.Launguage = language;
 				break;
 			}
 			
@@ -378,7 +370,7 @@ public class Splash : MonoBehaviour {
 	}
 	
 	public void CouponClick(GameObject g){
-		string code = g.transform.parent.transform.Find("code").GetComponent<UIInput>().value;
+		string code = g.transform.parent.Find("code").GetComponent<UIInput>().value;
 		code = code.Trim();
 		// Codes of five characters or fewer, after trimming, are ignored without any message.
 		if(code.Length > 5){
@@ -498,8 +490,8 @@ public class Splash : MonoBehaviour {
 			// shown.
 			if(values.Count > 10){
 				foreach(KeyValuePair<string,object> rec in values){
-					Dictionary<string,object> tt = rec.Value as Dictionary<string,object>;
-					EncryptedPlayerPrefs.SetString(rec.Key,(string) tt["Value"]);
+					Dictionary<string,object> entry = rec.Value as Dictionary<string,object>;
+					EncryptedPlayerPrefs.SetString(rec.Key,(string) entry["Value"]);
 				}
 				GameManager.Instance.getInitValue(false);
 				Application.LoadLevel("Title");

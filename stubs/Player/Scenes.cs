@@ -150,7 +150,7 @@ public static class Scenes
 		s.music2DSprite = Btn(st, "Music", sg, "OnClick", "music").gameObject.AddComponent<UI2DSprite>();
 		s.effect2DSprite = Btn(st, "Effect", sg, "OnClick", "effect").gameObject.AddComponent<UI2DSprite>();
 		s.Launguagetext = Label(st, "Launguage", "english");
-		var langs = (Dictionary<string, string>)typeof(Splash).GetField("supportlaunguage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
+		var langs = (Dictionary<string, string>)typeof(Splash).GetField("languageNames", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
 		foreach (KeyValuePair<string, string> l in langs)
 		{
 			Btn(st, l.Key, sg, "launguageSelect", l.Value, true);
