@@ -92,41 +92,41 @@ public class WorldScene : World
 	{
 		GameManager.Instance.showInterstitial();
 		worldEventPopUp.SetActive(true);
-		LocalText component = worldEventPopUp.transform.Find("Child/Title/Text").GetComponent<LocalText>();
-		component.changeText(activeEvent().title);
-		UITable component2 = worldEventPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
-		SpongeUtils.DestroyAllChild(component2.transform);
+		LocalText titleText = worldEventPopUp.transform.Find("Child/Title/Text").GetComponent<LocalText>();
+		titleText.changeText(activeEvent().title);
+		UITable descriptions = worldEventPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
+		SpongeUtils.DestroyAllChild(descriptions.transform);
 		foreach (string text in scene.text)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
-			LocalText component3 = gameObject.GetComponent<LocalText>();
-			component3.changeText(text.Trim());
-			gameObject.transform.parent = component2.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject line = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
+			LocalText lineText = line.GetComponent<LocalText>();
+			lineText.changeText(text.Trim());
+			line.transform.parent = descriptions.transform;
+			line.transform.localScale = Vector3.one;
+			line.transform.localPosition = Vector3.zero;
 		}
-		component2.Reposition();
-		UI2DSprite component4 = worldEventPopUp.transform.Find("Child/image").GetComponent<UI2DSprite>();
-		component4.sprite2D = worldImage.getbuildingImage(LANDMARKS[curTile].scene);
-		component4.MakePixelPerfect();
-		UITable component5 = worldEventPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
-		SpongeUtils.DestroyAllChild(component5.transform);
-		string text2 = (string)GameManager.Instance.map[World.curPos.x + World.curPos.y * World.MAP_WIDTH];
+		descriptions.Reposition();
+		UI2DSprite image = worldEventPopUp.transform.Find("Child/image").GetComponent<UI2DSprite>();
+		image.sprite2D = worldImage.getbuildingImage(LANDMARKS[curTile].scene);
+		image.MakePixelPerfect();
+		UITable buttonTable = worldEventPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
+		SpongeUtils.DestroyAllChild(buttonTable.transform);
+		string tileCode = (string)GameManager.Instance.map[World.curPos.x + World.curPos.y * World.MAP_WIDTH];
 		// The entry sound plays only on a landmark's first scene.
-		if (LANDMARKS.ContainsKey(text2) && activeScene == "start")
+		if (LANDMARKS.ContainsKey(tileCode) && activeScene == "start")
 		{
-			string text3 = "building_in";
-			if (text2 == "P")
+			string sound = "building_in";
+			if (tileCode == "P")
 			{
-				text3 = "p_in";
+				sound = "p_in";
 			}
-			AudioClip audioClip = Resources.Load("Sounds/" + text3, typeof(AudioClip)) as AudioClip;
+			AudioClip audioClip = Resources.Load("Sounds/" + sound, typeof(AudioClip)) as AudioClip;
 			GameManager.Instance.Effect_sound(audioClip);
 		}
 		if (scene.loot != null)
 		{
 			SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "take").SetActive(true);
-			drawLoot(component5, scene.loot);
+			drawLoot(buttonTable, scene.loot);
 			if (GameManager.Instance.getGame("buybag") > 0)
 			{
 				SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "bag").SetActive(false);
@@ -134,11 +134,11 @@ public class WorldScene : World
 			else
 			{
 				SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "bag").SetActive(true);
-				UILabel component6 = worldEventPopUp.transform.Find("Child/bag/textbg/text").GetComponent<UILabel>();
-				component6.text = GameManager.Instance.getString("buy") + " " + GameManager.Instance.getString("a disposable bag") + " (+30)";
+				UILabel bagLabel = worldEventPopUp.transform.Find("Child/bag/textbg/text").GetComponent<UILabel>();
+				bagLabel.text = GameManager.Instance.getString("buy") + " " + GameManager.Instance.getString("a disposable bag") + " (+30)";
 				// The bag label's background is resized to the text width plus 104 units of
 				// padding.
-				component6.parent.GetComponent<UI2DSprite>().width = (int)component6.localSize.x + 104;
+				bagLabel.parent.GetComponent<UI2DSprite>().width = (int)bagLabel.localSize.x + 104;
 			}
 		}
 		else
@@ -146,8 +146,8 @@ public class WorldScene : World
 			SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "take").SetActive(false);
 			SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "bag").SetActive(false);
 		}
-		drawButtons(component5, scene);
-		component5.Reposition();
+		drawButtons(buttonTable, scene);
+		buttonTable.Reposition();
 	}
 
 	private void startCombat(scenesParam scene)
@@ -193,100 +193,79 @@ public class WorldScene : World
 		else
 		{
 			SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "bag").SetActive(true);
-			UILabel component = worldEventPopUp.transform.Find("Child/bag/textbg/text").GetComponent<UILabel>();
-			component.text = GameManager.Instance.getString("buy") + " " + GameManager.Instance.getString("a disposable bag") + " (+30)";
-			UI2DSprite component2 = component.parent.GetComponent<UI2DSprite>();
-			Vector2 localSize = component.localSize;
-			component2.width = (int)localSize.x + 104;
+			UILabel bagLabel = worldEventPopUp.transform.Find("Child/bag/textbg/text").GetComponent<UILabel>();
+			bagLabel.text = GameManager.Instance.getString("buy") + " " + GameManager.Instance.getString("a disposable bag") + " (+30)";
+			bagLabel.parent.GetComponent<UI2DSprite>().width = (int)bagLabel.localSize.x + 104;
 		}
 		combatPopUp.SetActive(true);
 		combatPopUp.transform.Find("Child/Title/Text").GetComponent<LocalText>()
 			.changeText(activeEvent().title);
-		UITable component3 = combatPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
-		SpongeUtils.DestroyAllChild(component3.transform);
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
-		LocalText component4 = gameObject.GetComponent<LocalText>();
+		UITable descriptions = combatPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
+		SpongeUtils.DestroyAllChild(descriptions.transform);
+		GameObject line = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
+		LocalText lineText = line.GetComponent<LocalText>();
 		if (LANDMARKS.ContainsKey(curTile))
 		{
-			component4.changeText(getEnemyText(scene.enemy, LANDMARKS[curTile].scene));
+			lineText.changeText(getEnemyText(scene.enemy, LANDMARKS[curTile].scene));
 		}
 		else
 		{
-			component4.changeText(getEnemyText(scene.enemy, string.Empty));
+			lineText.changeText(getEnemyText(scene.enemy, string.Empty));
 		}
-		gameObject.transform.parent = component3.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		component3.Reposition();
-		Transform transform = combatPopUp.transform.Find("Child/battle");
-		wandererT = transform.Find("wanderer");
-		enemyT = transform.Find("enemy");
+		line.transform.parent = descriptions.transform;
+		line.transform.localScale = Vector3.one;
+		line.transform.localPosition = Vector3.zero;
+		descriptions.Reposition();
+		Transform battle = combatPopUp.transform.Find("Child/battle");
+		wandererT = battle.Find("wanderer");
+		enemyT = battle.Find("enemy");
 		// Stops a death or retreat tween left over from the last fight before the enemy is put
 		// back at x=180.
 		HOTween.Kill(enemyT);
-		Vector3 localPosition2 = enemyT.localPosition;
-		localPosition2.x = 180f;
-		localPosition2.y = 0f;
-		enemyT.localPosition = localPosition2;
-		localPosition2.x = -180f;
-		wandererT.localPosition = localPosition2;
-		CharStatus component5 = wandererT.GetComponent<CharStatus>();
-		CharStatus component6 = enemyT.GetComponent<CharStatus>();
-		component5.hp = plyerhealth;
-		component5.maxHp = World.getMaxHealth();
+		Vector3 position = enemyT.localPosition;
+		position.x = 180f;
+		position.y = 0f;
+		enemyT.localPosition = position;
+		position.x = -180f;
+		wandererT.localPosition = position;
+		CharStatus wandererStatus = wandererT.GetComponent<CharStatus>();
+		CharStatus enemyStatus = enemyT.GetComponent<CharStatus>();
+		wandererStatus.hp = plyerhealth;
+		wandererStatus.maxHp = World.getMaxHealth();
 		updateFighterDiv(wandererT);
-		component6.hp = (float)scene.health;
-		component6.maxHp = (float)scene.health;
-		component6.stunned = false;
+		enemyStatus.hp = scene.health;
+		enemyStatus.maxHp = scene.health;
+		enemyStatus.stunned = false;
 		SpongeUtils.getChildGameObject(enemyT, "stun").SetActive(false);
-		transform.transform.Find("enemy/name").GetComponent<LocalText>()
+		battle.Find("enemy/name").GetComponent<LocalText>()
 			.changeText(scene.enemy);
-		UI2DSprite component7 = enemyT.Find("Image").GetComponent<UI2DSprite>();
-		component7.sprite2D = WorldImage.getEnemyImage(scene.enemy);
-		enemyT.Find("name").GetComponent<UILabel>().alpha = (component7.alpha = 1f);
+		UI2DSprite enemyImage = enemyT.Find("Image").GetComponent<UI2DSprite>();
+		enemyImage.sprite2D = WorldImage.getEnemyImage(scene.enemy);
+		enemyT.Find("name").GetComponent<UILabel>().alpha = enemyImage.alpha = 1f;
 		enemyT.Find("HP").GetComponent<HealthBar>().Init();
 		updateFighterDiv(enemyT);
-		// This counter is not read anywhere here.
-		long num = 0L;
-		UITable component8 = combatPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
-		SpongeUtils.DestroyAllChild(component8.transform);
-		createAttackButton(component8.transform, "fists");
-		foreach (string key2 in World.Weapons.Keys)
+		UITable buttonTable = combatPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
+		SpongeUtils.DestroyAllChild(buttonTable.transform);
+		createAttackButton(buttonTable.transform, "fists");
+		foreach (string weaponName in World.Weapons.Keys)
 		{
-			weaponParam weaponParam = World.Weapons[key2];
-			if (!(GameManager.Instance.getOutfit(key2) > 0))
+			if (!(GameManager.Instance.getOutfit(weaponName) > 0))
 			{
 				continue;
 			}
-			if (weaponParam.damage == 0f)
-			{
-				num--;
-			}
-			else if (weaponParam.cost != null)
-			{
-				foreach (string key3 in weaponParam.cost.Keys)
-				{
-					long num2 = weaponParam.cost[key3];
-					if (GameManager.Instance.getOutfit(key3) < num2)
-					{
-						num--;
-					}
-				}
-			}
-			num++;
-			createAttackButton(component8.transform, key2);
+			createAttackButton(buttonTable.transform, weaponName);
 		}
-		createEatMeatButton(component8.transform, 1f);
+		createEatMeatButton(buttonTable.transform, 1f);
 		if (GameManager.Instance.getOutfit("medicine") > 0)
 		{
-			createUseMedsButton(component8.transform, 1f);
+			createUseMedsButton(buttonTable.transform, 1f);
 		}
 		// With more than 10 buttons, vertical padding is removed so the table still fits.
-		if (component8.transform.childCount > 10)
+		if (buttonTable.transform.childCount > 10)
 		{
-			component8.padding.y = 0f;
+			buttonTable.padding.y = 0f;
 		}
-		component8.Reposition();
+		buttonTable.Reposition();
 		// Killing any old timer first stops a previous fight's loop from attacking in this one.
 		if (_enemyAttackTimer != null)
 		{
@@ -513,10 +492,7 @@ public class WorldScene : World
 		component2.target = base.gameObject;
 		component2.message = "eatMeat";
 		component2.cooltime = World._EAT_COOLDOWN;
-		CoolingBtn obj = component2;
-		Dictionary<string, long> dictionary = new Dictionary<string, long>();
-		dictionary.Add("cured meat", 1L);
-		obj.cost = dictionary;
+		component2.cost = new Dictionary<string, long> { { "cured meat", 1L } };
 		gameObject2.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString("consume meat");
 		gameObject2.transform.localPosition = Vector3.zero;
 		if (GameManager.Instance.getOutfit("cured meat") == 0)
@@ -552,10 +528,7 @@ public class WorldScene : World
 		component2.target = base.gameObject;
 		component2.message = "useMeds";
 		component2.cooltime = World._MEDS_COOLDOWN;
-		CoolingBtn obj = component2;
-		Dictionary<string, long> dictionary = new Dictionary<string, long>();
-		dictionary.Add("medicine", 1L);
-		obj.cost = dictionary;
+		component2.cost = new Dictionary<string, long> { { "medicine", 1L } };
 		gameObject2.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString("use meds");
 		gameObject2.transform.localPosition = Vector3.zero;
 		if (GameManager.Instance.getOutfit("medicine") == 0)
@@ -663,11 +636,11 @@ public class WorldScene : World
 			float num = plyerhealth;
 			num += World.meatHeal();
 			// setHp also clamps. This early clamp keeps the fighter's HP equal to the HUD value.
-			num = ((!(num > World.getMaxHealth())) ? num : World.getMaxHealth());
+			num = Math.Min(num, World.getMaxHealth());
 			setHp(num);
 			// Outside combat only the HUD changes; the fighter bars are updated only while an
 			// event is open.
-			if (!(activeEvent() == null) && !(wandererT == null))
+			if (activeEvent() != null && wandererT != null)
 			{
 				CharStatus component2 = wandererT.GetComponent<CharStatus>();
 				component2.hp = num;
@@ -697,9 +670,9 @@ public class WorldScene : World
 			}
 			float num = plyerhealth;
 			num += World.medsHeal();
-			num = ((!(num > World.getMaxHealth())) ? num : World.getMaxHealth());
+			num = Math.Min(num, World.getMaxHealth());
 			setHp(num);
-			if (!(activeEvent() == null) && !(wandererT == null))
+			if (activeEvent() != null && wandererT != null)
 			{
 				CharStatus component2 = wandererT.GetComponent<CharStatus>();
 				component2.hp = num;
@@ -742,14 +715,9 @@ public class WorldScene : World
 		// Ammo is paid before the hit roll, so a miss still uses it up.
 		if (weaponParam.cost != null)
 		{
-			Dictionary<string, long> dictionary = new Dictionary<string, long>();
 			foreach (string key in weaponParam.cost.Keys)
 			{
-				dictionary.Add(key, -weaponParam.cost[key]);
-			}
-			foreach (string key2 in dictionary.Keys)
-			{
-				GameManager.Instance.addOutfit(key2, dictionary[key2], false);
+				GameManager.Instance.addOutfit(key, -weaponParam.cost[key], false);
 			}
 			refreshAttackBtns();
 			updateSupplies();
@@ -821,15 +789,15 @@ public class WorldScene : World
 		foreach (string key in World.Weapons.Keys)
 		{
 			weaponParam weaponParam = World.Weapons[key];
-			Transform transform = component.transform.Find(key);
-			if (!(transform == null) && weaponParam.cost != null)
+			Transform button = component.transform.Find(key);
+			if (button != null && weaponParam.cost != null)
 			{
-				foreach (string key2 in weaponParam.cost.Keys)
+				foreach (string item in weaponParam.cost.Keys)
 				{
-					float num = weaponParam.cost[key2];
-					if (GameManager.Instance.getOutfit(key2) < num)
+					float cost = weaponParam.cost[item];
+					if (GameManager.Instance.getOutfit(item) < cost)
 					{
-						transform.GetComponent<CoolingBtn>().setDisable(true);
+						button.GetComponent<CoolingBtn>().setDisable(true);
 						break;
 					}
 				}
@@ -856,12 +824,12 @@ public class WorldScene : World
 			startPos.x = 180f;
 			toV.x = startPos.x - 280f;
 		}
-		CharStatus enemy = opposite.GetComponent<CharStatus>();
+		CharStatus target = opposite.GetComponent<CharStatus>();
 		TweenParms parms = new TweenParms().Prop("localPosition", toV).Ease(EaseType.EaseOutBack).OnComplete(delegate
 		{
 			if (!won && !dead)
 			{
-				float num = enemy.hp;
+				float hp = target.hp;
 				string text = string.Empty;
 				if (dmg == 0f)
 				{
@@ -872,7 +840,7 @@ public class WorldScene : World
 					{
 						makeAllBtnEnable(false);
 					}
-					enemy.stunned = true;
+					target.stunned = true;
 					HOTween.To(base.transform, World.STUN_DURATION, new TweenParms().Prop("localPosition", base.transform.localPosition).OnComplete(delegate
 					{
 						SpongeUtils.getChildGameObject(opposite, "stun").SetActive(false);
@@ -880,7 +848,7 @@ public class WorldScene : World
 						{
 							makeAllBtnEnable(true);
 						}
-						enemy.stunned = false;
+						target.stunned = false;
 					}));
 				}
 				else if (dmg < 0f)
@@ -895,11 +863,11 @@ public class WorldScene : World
 					text = "-" + Math.Round(dmg);
 					// HP is clamped at 0. When the enemy hits, the HUD health is kept equal to the
 					// fighter's HP.
-					num = ((!(num - dmg < 0f)) ? (num - dmg) : 0f);
-					enemy.hp = num;
+					hp = Math.Max(hp - dmg, 0f);
+					target.hp = hp;
 					if (fighter.gameObject.name == "enemy")
 					{
-						setHp(num);
+						setHp(hp);
 					}
 					updateFighterDiv(opposite);
 					makeOppositeAttacked(opposite, weaponName);
@@ -937,12 +905,12 @@ public class WorldScene : World
 			opposite = wandererT;
 			localPosition.x -= 420f;
 		}
-		CharStatus enemy = opposite.GetComponent<CharStatus>();
+		CharStatus target = opposite.GetComponent<CharStatus>();
 		GameObject bullet = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/bullet"));
 		UI2DSprite image = bullet.GetComponent<UI2DSprite>();
 		// Projectiles fly twice as long as a melee step. A grenade takes 3 times that and a bola 2
 		// times that.
-		float num = World._FIGHT_SPEED * 2f;
+		float flightTime = World._FIGHT_SPEED * 2f;
 		switch (weaponName)
 		{
 		case "laser rifle":
@@ -952,12 +920,12 @@ public class WorldScene : World
 		case "grenade":
 			image.sprite2D = grenade;
 			image.MakePixelPerfect();
-			num *= 3f;
+			flightTime *= 3f;
 			break;
 		case "bola":
 			image.sprite2D = bola;
 			image.MakePixelPerfect();
-			num *= 2f;
+			flightTime *= 2f;
 			break;
 		}
 		bullet.name = "bullet";
@@ -972,14 +940,14 @@ public class WorldScene : World
 		{
 			bullet.transform.localScale = new Vector3(-1f, 1f, 1f);
 		}
-		TweenDelegate.TweenCallback callback2 = delegate
+		TweenDelegate.TweenCallback onArrive = delegate
 		{
 			// The projectile is removed before the dead and won checks, so it never lingers after
 			// a fight ends.
 			UnityEngine.Object.Destroy(bullet);
 			if (!won && !dead)
 			{
-				float num2 = enemy.hp;
+				float hp = target.hp;
 				string text = string.Empty;
 				if (dmg == 0f)
 				{
@@ -988,7 +956,7 @@ public class WorldScene : World
 					{
 						makeAllBtnEnable(false);
 					}
-					enemy.stunned = true;
+					target.stunned = true;
 					HOTween.To(base.transform, World.STUN_DURATION, new TweenParms().Prop("localPosition", base.transform.localPosition).OnComplete(delegate
 					{
 						SpongeUtils.getChildGameObject(opposite, "stun").SetActive(false);
@@ -996,7 +964,7 @@ public class WorldScene : World
 						{
 							makeAllBtnEnable(true);
 						}
-						enemy.stunned = false;
+						target.stunned = false;
 					}));
 				}
 				else if (dmg < 0f)
@@ -1008,11 +976,11 @@ public class WorldScene : World
 				else
 				{
 					text = "-" + Math.Round(dmg);
-					num2 = ((!(num2 - dmg < 0f)) ? (num2 - dmg) : 0f);
-					enemy.hp = num2;
+					hp = Math.Max(hp - dmg, 0f);
+					target.hp = hp;
 					if (fighter.gameObject.name == "enemy")
 					{
-						setHp(num2);
+						setHp(hp);
 					}
 					updateFighterDiv(opposite);
 					makeOppositeAttacked(opposite, weaponName);
@@ -1036,7 +1004,7 @@ public class WorldScene : World
 			array[1] = localPosition;
 			array[1].x -= 30f;
 			parms = new TweenParms().Prop("localPosition", new PlugVector3Path(array, PathType.Curved)).Ease(EaseType.Linear)
-				.OnComplete(callback2);
+				.OnComplete(onArrive);
 		}
 		else if (weaponName == "bola")
 		{
@@ -1047,23 +1015,23 @@ public class WorldScene : World
 			array[1] = localPosition;
 			array[1].x -= 30f;
 			parms = new TweenParms().Prop("localPosition", new PlugVector3Path(array, PathType.Curved)).Ease(EaseType.Linear)
-				.OnComplete(callback2);
-			// The bola spins two full turns over its flight of num seconds.
-			HOTween.To(bullet.transform, num / 2f, new TweenParms().Prop("localRotation", Vector3.forward * -360f, true).Ease(EaseType.Linear).Loops(2));
+				.OnComplete(onArrive);
+			// The bola spins two full turns over its flight of flightTime seconds.
+			HOTween.To(bullet.transform, flightTime / 2f, new TweenParms().Prop("localRotation", Vector3.forward * -360f, true).Ease(EaseType.Linear).Loops(2));
 		}
 		else
 		{
-			parms = new TweenParms().Prop("localPosition", localPosition).Ease(EaseType.Linear).OnComplete(callback2);
+			parms = new TweenParms().Prop("localPosition", localPosition).Ease(EaseType.Linear).OnComplete(onArrive);
 		}
-		HOTween.To(bullet.transform, num, parms);
+		HOTween.To(bullet.transform, flightTime, parms);
 	}
 
 	private void updateFighterDiv(Transform fighter)
 	{
-		CharStatus component = fighter.GetComponent<CharStatus>();
+		CharStatus status = fighter.GetComponent<CharStatus>();
 		// With maxHp 0 the fill becomes NaN or infinity, so every fighter needs maxHp above 0.
-		fighter.Find("HP").GetComponent<HealthBar>().fillAmount = component.hp / component.maxHp;
-		fighter.Find("HP/text").GetComponent<UILabel>().text = Math.Floor(component.hp) + "/" + Math.Floor(component.maxHp);
+		fighter.Find("HP").GetComponent<HealthBar>().fillAmount = status.hp / status.maxHp;
+		fighter.Find("HP/text").GetComponent<UILabel>().text = Math.Floor(status.hp) + "/" + Math.Floor(status.maxHp);
 	}
 
 	private void makeOppositeAttacked(Transform fighter, string weaponName)
