@@ -1090,21 +1090,21 @@ public class WorldScene : World
 		string enemyname = combatPopUp.transform.Find("Child/battle/enemy/name").GetComponent<LocalText>().english;
 		HOTween.To(base.transform, 1f, new TweenParms().Prop("localPosition", base.transform.localPosition).OnComplete(delegate
 		{
-			string path2 = "enemy_death";
+			string deathSound = "enemy_death";
 			if (enemyname == "blue dragon" || enemyname == "red dragon" || enemyname == "white dragon")
 			{
-				path2 = "dragon_death";
+				deathSound = "dragon_death";
 			}
 			else if (enemyname == "goblin")
 			{
-				path2 = "goblin_death";
+				deathSound = "goblin_death";
 			}
 			else if (enemyname == "golem" || enemyname == "yeti")
 			{
-				path2 = "golem_death";
+				deathSound = "golem_death";
 			}
-			AudioClip ac2 = Resources.Load("Sounds/" + path2, typeof(AudioClip)) as AudioClip;
-			GameManager.Instance.Effect_sound(ac2);
+			AudioClip deathClip = Resources.Load("Sounds/" + deathSound, typeof(AudioClip)) as AudioClip;
+			GameManager.Instance.Effect_sound(deathClip);
 		}));
 		makeAllBtnEnable(false);
 		won = true;
@@ -1148,39 +1148,38 @@ public class WorldScene : World
 					scenesParam scenesParam = activeEvent().scenes[activeScene];
 					worldEventPopUp.transform.Find("Child/Title/Text").GetComponent<LocalText>()
 						.changeText(activeEvent().title);
-					UITable component2 = worldEventPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
-					SpongeUtils.DestroyAllChild(component2.transform);
+					UITable descriptions = worldEventPopUp.transform.Find("Child/descriptions").GetComponent<UITable>();
+					SpongeUtils.DestroyAllChild(descriptions.transform);
 					if (scenesParam.text != null)
 					{
-						string[] text = scenesParam.text;
-						foreach (string text2 in text)
+						foreach (string text in scenesParam.text)
 						{
-							GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
-							LocalText component3 = gameObject.GetComponent<LocalText>();
-							component3.changeText(text2.Trim());
-							gameObject.transform.parent = component2.transform;
-							gameObject.transform.localScale = Vector3.one;
-							gameObject.transform.localPosition = Vector3.zero;
+							GameObject line = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
+							LocalText lineText = line.GetComponent<LocalText>();
+							lineText.changeText(text.Trim());
+							line.transform.parent = descriptions.transform;
+							line.transform.localScale = Vector3.one;
+							line.transform.localPosition = Vector3.zero;
 						}
 					}
 					else
 					{
-						GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
-						UILabel component4 = gameObject2.GetComponent<UILabel>();
-						component4.text = GameManager.Instance.getString(enemyname) + ", " + GameManager.Instance.getString("the enemy is dead.");
-						gameObject2.transform.parent = component2.transform;
-						gameObject2.transform.localScale = Vector3.one;
-						gameObject2.transform.localPosition = Vector3.zero;
+						GameObject deadLine = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventlog"));
+						UILabel deadLabel = deadLine.GetComponent<UILabel>();
+						deadLabel.text = GameManager.Instance.getString(enemyname) + ", " + GameManager.Instance.getString("the enemy is dead.");
+						deadLine.transform.parent = descriptions.transform;
+						deadLine.transform.localScale = Vector3.one;
+						deadLine.transform.localPosition = Vector3.zero;
 					}
-					component2.Reposition();
+					descriptions.Reposition();
 					GameObject childGameObject = SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "take");
 					childGameObject.SetActive(true);
-					UITable component5 = worldEventPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
-					SpongeUtils.DestroyAllChild(component5.transform);
+					UITable buttonTable = worldEventPopUp.transform.Find("Child/buttons").GetComponent<UITable>();
+					SpongeUtils.DestroyAllChild(buttonTable.transform);
 					if (scenesParam.loot != null)
 					{
 						SpongeUtils.getChildGameObject(worldEventPopUp.transform.Find("Child"), "take").SetActive(true);
-						drawLoot(component5, scenesParam.loot);
+						drawLoot(buttonTable, scenesParam.loot);
 					}
 					else
 					{
@@ -1188,26 +1187,26 @@ public class WorldScene : World
 					}
 					if (scenesParam.buttons != null)
 					{
-						drawButtons(component5, scenesParam);
+						drawButtons(buttonTable, scenesParam);
 					}
 					else
 					{
-						createEatMeatButton(component5.transform, 0f);
+						createEatMeatButton(buttonTable.transform, 0f);
 						if (GameManager.Instance.getOutfit("medicine") > 0)
 						{
-							createUseMedsButton(component5.transform, 0f);
+							createUseMedsButton(buttonTable.transform, 0f);
 						}
-						GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventBtn"));
-						gameObject3.name = "leave";
-						NGUIBtn component6 = gameObject3.GetComponent<NGUIBtn>();
-						component6.target = base.gameObject;
-						component6.message = "leaveBtn";
-						gameObject3.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString("leave");
-						gameObject3.transform.parent = component5.transform;
-						gameObject3.transform.localScale = Vector3.one;
-						gameObject3.transform.localPosition = Vector3.zero;
+						GameObject leave = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventBtn"));
+						leave.name = "leave";
+						NGUIBtn leaveBtn = leave.GetComponent<NGUIBtn>();
+						leaveBtn.target = base.gameObject;
+						leaveBtn.message = "leaveBtn";
+						leave.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString("leave");
+						leave.transform.parent = buttonTable.transform;
+						leave.transform.localScale = Vector3.one;
+						leave.transform.localPosition = Vector3.zero;
 					}
-					component5.Reposition();
+					buttonTable.Reposition();
 				}
 			}));
 	}
@@ -1383,12 +1382,7 @@ public class WorldScene : World
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventBtn"));
 			gameObject.name = key;
 			NGUIBtn component = gameObject.GetComponent<NGUIBtn>();
-			bool flag = false;
-			if (buttons.available != null && !buttons.available())
-			{
-				flag = true;
-			}
-			component.setDisable(flag);
+			component.setDisable(buttons.available != null && !buttons.available());
 			component.eventBtn = buttons;
 			component.target = base.gameObject;
 			component.message = "buttonClick";
@@ -1525,69 +1519,68 @@ public class WorldScene : World
 		GameManager.Instance.BgAudio.Stop();
 		worldEventPopUp.SetActive(false);
 		BossClearPopup.SetActive(true);
-		UI2DSprite component = BossClearPopup.transform.Find("Child/BgAni").GetComponent<UI2DSprite>();
+		UI2DSprite bgAni = BossClearPopup.transform.Find("Child/BgAni").GetComponent<UI2DSprite>();
 		BossClearPopup.transform.Find("Child/Tilte").GetComponent<UILabel>().text = string.Format(GameManager.Instance.getString("STAGE {0} CLEAR!"), GameManager.Instance.currentstage);
-		HOTween.To(component, 1f, new TweenParms().Prop("alpha", 0.4f).Delay(0.5f));
-		long num = 0L;
+		HOTween.To(bgAni, 1f, new TweenParms().Prop("alpha", 0.4f).Delay(0.5f));
+		long revealed = 0L;
 		for (int i = 0; i < GameManager.Instance.mask.Count; i++)
 		{
 			// A tile counts when it has been revealed or when its map code contains "?".
 			if ((bool)GameManager.Instance.mask[i] || ((string)GameManager.Instance.map[i]).Contains("?"))
 			{
-				num++;
+				revealed++;
 			}
 		}
-		long num2 = num;
 		// Only a strictly higher count replaces the stored high score. Otherwise the "new" badge
 		// is hidden.
-		if (num2 > GameManager.Instance.getGame("HighScore_" + GameManager.Instance.currentstage))
+		if (revealed > GameManager.Instance.getGame("HighScore_" + GameManager.Instance.currentstage))
 		{
-			GameManager.Instance.setGame("HighScore_" + GameManager.Instance.currentstage, num2);
+			GameManager.Instance.setGame("HighScore_" + GameManager.Instance.currentstage, revealed);
 		}
 		else
 		{
 			BossClearPopup.transform.Find("Child/Score/new").gameObject.SetActive(false);
 		}
-		BossClearPopup.transform.Find("Child/Score/score").GetComponent<UILabel>().text = num2.ToString("#,##0");
-		long game = GameManager.Instance.getGame("Star_" + GameManager.Instance.currentstage);
-		long num3 = 1L;
+		BossClearPopup.transform.Find("Child/Score/score").GetComponent<UILabel>().text = revealed.ToString("#,##0");
+		long savedStars = GameManager.Instance.getGame("Star_" + GameManager.Instance.currentstage);
+		long stars = 1L;
 		// This is the share of the map counted by the loop above. More than 80 percent earns 3
 		// stars, more than 60 percent earns 2, and anything else earns 1.
-		float num4 = (float)num / (float)GameManager.Instance.mask.Count;
-		BossClearPopup.transform.Find("Child/clear").GetComponent<UILabel>().text = $"{num4:P}   " + GameManager.Instance.getString("stage is cleared.");
-		if (num4 > 0.8f)
+		float share = (float)revealed / GameManager.Instance.mask.Count;
+		BossClearPopup.transform.Find("Child/clear").GetComponent<UILabel>().text = $"{share:P}   " + GameManager.Instance.getString("stage is cleared.");
+		if (share > 0.8f)
 		{
-			num3 = 3L;
+			stars = 3L;
 		}
-		else if (num4 > 0.6f)
+		else if (share > 0.6f)
 		{
-			num3 = 2L;
+			stars = 2L;
 		}
-		GameObject gameObject = BossClearPopup.transform.Find("Child/star/star1").gameObject;
+		GameObject star1 = BossClearPopup.transform.Find("Child/star/star1").gameObject;
 		// star1's sprite is the earned-star image. star2 and star3 only take it when earned, so
 		// unearned ones keep their prefab sprite.
-		Sprite sprite = gameObject.transform.GetComponent<UI2DSprite>().sprite2D;
-		gameObject.SetActive(false);
-		GameObject gameObject2 = BossClearPopup.transform.Find("Child/star/star2").gameObject;
-		if (num3 > 1)
+		Sprite sprite = star1.transform.GetComponent<UI2DSprite>().sprite2D;
+		star1.SetActive(false);
+		GameObject star2 = BossClearPopup.transform.Find("Child/star/star2").gameObject;
+		if (stars > 1)
 		{
-			gameObject2.transform.GetComponent<UI2DSprite>().sprite2D = sprite;
+			star2.transform.GetComponent<UI2DSprite>().sprite2D = sprite;
 		}
-		gameObject2.SetActive(false);
-		GameObject gameObject3 = BossClearPopup.transform.Find("Child/star/star3").gameObject;
-		if (num3 > 2)
+		star2.SetActive(false);
+		GameObject star3 = BossClearPopup.transform.Find("Child/star/star3").gameObject;
+		if (stars > 2)
 		{
-			gameObject3.transform.GetComponent<UI2DSprite>().sprite2D = sprite;
+			star3.transform.GetComponent<UI2DSprite>().sprite2D = sprite;
 		}
-		gameObject3.SetActive(false);
+		star3.SetActive(false);
 		// The staggered delays reveal the stars one after another. Each pops to its own scale.
-		StartCoroutine(DoStar(0.6f, gameObject, 0.7f));
-		StartCoroutine(DoStar(0.9f, gameObject2, 1f));
-		StartCoroutine(DoStar(1.2f, gameObject3, 0.7f));
+		StartCoroutine(DoStar(0.6f, star1, 0.7f));
+		StartCoroutine(DoStar(0.9f, star2, 1f));
+		StartCoroutine(DoStar(1.2f, star3, 0.7f));
 		// The stored star count only ever goes up.
-		if (num3 > game)
+		if (stars > savedStars)
 		{
-			GameManager.Instance.setGame("Star_" + GameManager.Instance.currentstage, num3);
+			GameManager.Instance.setGame("Star_" + GameManager.Instance.currentstage, stars);
 		}
 		// Clearing the highest unlocked stage unlocks the next one, up to stage 20.
 		if (GameManager.Instance.currentstage >= GameManager.Instance.highstage && GameManager.Instance.highstage < 20)
@@ -1632,30 +1625,24 @@ public class WorldScene : World
 	{
 		revivePopup.SetActive(true);
 		revivePopup.transform.Find("Child").localPosition = new Vector3(0f, 900f, 0f);
-		TweenPosition.Begin(revivePopup.transform.Find("Child").gameObject, 0.5f, new Vector3(0f, 0f, 0f));
-		int num = 0;
-		long num2 = reviveNum;
+		TweenPosition.Begin(revivePopup.transform.Find("Child").gameObject, 0.5f, Vector3.zero);
+		int cost = 0;
 		// Revive costs rise 3, 5, 8 crystals for the first three revives. From the fourth death
 		// on, callers skip this popup and end the run.
-		if (num2 >= 0 && num2 <= 2)
+		switch (reviveNum)
 		{
-			switch (num2)
-			{
-			case 0L:
-				num = 3;
-				break;
-			case 1L:
-				num = 5;
-				break;
-			case 2L:
-				num = 8;
-				break;
-			}
+		case 0:
+			cost = 3;
+			break;
+		case 1:
+			cost = 5;
+			break;
+		case 2:
+			cost = 8;
+			break;
 		}
-		UILabel component = revivePopup.transform.Find("Child/GoldNum").GetComponent<UILabel>();
-		num2 = GameManager.Instance.getGame("goldnum");
-		component.text = num2.ToString();
-		revivePopup.transform.Find("Child/revive/image/costNum").GetComponent<UILabel>().text = num.ToString();
+		revivePopup.transform.Find("Child/GoldNum").GetComponent<UILabel>().text = GameManager.Instance.getGame("goldnum").ToString();
+		revivePopup.transform.Find("Child/revive/image/costNum").GetComponent<UILabel>().text = cost.ToString();
 	}
 
 	private void reviveBtnClick(GameObject g)
@@ -1678,32 +1665,32 @@ public class WorldScene : World
 		{
 			// The cost is read back from the label that showRevivePopup filled, so the two must
 			// stay in sync.
-			long num = long.Parse(revivePopup.transform.Find("Child/revive/image/costNum").GetComponent<UILabel>().text);
-			if (GameManager.Instance.getGame("goldnum") >= num)
+			long cost = long.Parse(revivePopup.transform.Find("Child/revive/image/costNum").GetComponent<UILabel>().text);
+			if (GameManager.Instance.getGame("goldnum") >= cost)
 			{
 				reviveNum++;
-				starvation = (thirst = false);
+				starvation = thirst = false;
 				setWater(World.getMaxWater());
 				string text = "cured meat";
 				// Gives back meat eaten since the scene opened (oldCuredmeatNum is set in Awake),
 				// limited by bag space. Lost 5 with room for 3 means only 3 come back.
-				long num2 = oldCuredmeatNum - GameManager.Instance.getOutfit(text);
-				if (num2 > 0)
+				long lost = oldCuredmeatNum - GameManager.Instance.getOutfit(text);
+				if (lost > 0)
 				{
 					float weight = PathTap.getWeight(text);
 					float freeSpace = PathTap.getFreeSpace();
 					// The integer division rounds down, so a part of a unit never overfills the
 					// bag.
-					long num3 = (long)(freeSpace / weight);
-					if (num3 > 0)
+					long room = (long)(freeSpace / weight);
+					if (room > 0)
 					{
-						if (num3 >= num2)
+						if (room >= lost)
 						{
-							GameManager.Instance.addOutfit(text, num2, false);
+							GameManager.Instance.addOutfit(text, lost, false);
 						}
 						else
 						{
-							GameManager.Instance.addOutfit(text, num3, false);
+							GameManager.Instance.addOutfit(text, room, false);
 						}
 					}
 				}
@@ -1721,7 +1708,7 @@ public class WorldScene : World
 						updateFighterDiv(wandererT);
 					}
 				}
-				GameManager.Instance.addGame("goldnum", -num);
+				GameManager.Instance.addGame("goldnum", -cost);
 				revivePopup.SetActive(false);
 				AudioClip ac = Resources.Load("Sounds/p_in", typeof(AudioClip)) as AudioClip;
 				GameManager.Instance.Effect_sound(ac);
@@ -1938,8 +1925,8 @@ public class WorldScene : World
 			scene = "ice volcano",
 			label = "An Ice Volcano"
 		});
-		sulphurmine = (ironmine = (coalmine = (icevolcano = (dragon = (danger = (starvation = (thirst = (dead = false))))))));
-		foodMove = (waterMove = 0);
+		sulphurmine = ironmine = coalmine = icevolcano = dragon = danger = starvation = thirst = dead = false;
+		foodMove = waterMove = 0;
 		setWater(World.getMaxWater());
 		setHp(World.getMaxHealth());
 		Mask_ani.SetActive(true);
@@ -2032,8 +2019,8 @@ public class WorldScene : World
 		{
 			// Escape closes the topmost known popup first. Only when none is open does it ask to
 			// leave, and leaving counts as dying.
-			GameObject gameObject2 = GameObject.Find("gotoPreviousPopUp");
-			if (gameObject2 == null)
+			GameObject previousPopup = GameObject.Find("gotoPreviousPopUp");
+			if (previousPopup == null)
 			{
 				if (GameObject.Find("lackofcost") != null)
 				{
@@ -2053,14 +2040,14 @@ public class WorldScene : World
 				}
 				else
 				{
-					var input = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/YesNoPopUp"));
-					input.name = "gotoPreviousPopUp";
-					Vector3 localPosition = input.transform.localPosition;
-					input.transform.parent = UnityEngine.Camera.main.transform;
-					input.transform.localScale = Vector3.one;
-					input.transform.localPosition = localPosition;
-					UIPopup component = input.GetComponent<UIPopup>();
-					input.transform.Find("Child/Label").GetComponent<UILabel>().text = GameManager.Instance.getString("Do you want to go to the previous scene?");
+					var popup = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/YesNoPopUp"));
+					popup.name = "gotoPreviousPopUp";
+					Vector3 localPosition = popup.transform.localPosition;
+					popup.transform.parent = Camera.main.transform;
+					popup.transform.localScale = Vector3.one;
+					popup.transform.localPosition = localPosition;
+					UIPopup component = popup.GetComponent<UIPopup>();
+					popup.transform.Find("Child/Label").GetComponent<UILabel>().text = GameManager.Instance.getString("Do you want to go to the previous scene?");
 					component.OnYesCallback = delegate
 					{
 						die();
@@ -2070,7 +2057,7 @@ public class WorldScene : World
 			}
 			else
 			{
-				UnityEngine.Object.Destroy(gameObject2);
+				UnityEngine.Object.Destroy(previousPopup);
 			}
 		}
 	}
@@ -2483,7 +2470,7 @@ public class WorldScene : World
 				if (!starvation)
 				{
 					notify("starvation sets in");
-					breathsound = (starvation = true);
+					breathsound = starvation = true;
 				}
 				else
 				{
@@ -2535,7 +2522,7 @@ public class WorldScene : World
 				if (!thirst)
 				{
 					notify("the thirst becomes unbearable");
-					breathsound = (thirst = true);
+					breathsound = thirst = true;
 				}
 				else
 				{
