@@ -34,7 +34,7 @@ public class PlayerController : MonoBehaviour {
 		World.curPos = new IVector2(nx, ny);
 		world.lightMap(nx, ny);
 		world.updateTile();
-		world.cameraT.localPosition = new Vector3((float)nx * World.TILE_SIZE - (float)(World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, (float)ny * (0f - World.TILE_SIZE) + (float)(World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
+		world.cameraT.localPosition = new Vector3(nx * World.TILE_SIZE - (World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, ny * -World.TILE_SIZE + (World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
 		world.doSpace();
 	}
 

@@ -1292,10 +1292,9 @@ public class WorldScene : World
 		// Picks up one unit per click. When the bag cannot fit it, a drop menu opens instead.
 		if (weight <= freeSpace)
 		{
-			int num = btn.GetComponent<NGUIBtn>().numLeft;
-			num--;
-			btn.GetComponent<NGUIBtn>().numLeft = (numLeft = num);
-			if (num == 0)
+			numLeft--;
+			btn.GetComponent<NGUIBtn>().numLeft = numLeft;
+			if (numLeft == 0)
 			{
 				// DestroyImmediate, unlike Destroy, takes the button out of the table before
 				// Reposition, so no gap is left for the rest of the frame.
@@ -1304,12 +1303,10 @@ public class WorldScene : World
 			}
 			else
 			{
-				btn.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString(text) + "(" + num + ")";
+				btn.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString(text) + "(" + numLeft + ")";
 			}
 			GameManager.Instance.addOutfit(text, 1L, false);
 			updateSupplies();
-			weight = PathTap.getWeight(text);
-			freeSpace = PathTap.getFreeSpace();
 		}
 		else
 		{
@@ -1342,25 +1339,25 @@ public class WorldScene : World
 				// This is how many of this item must be dropped to make room for one unit of the
 				// loot. Needing weight 2 with 0.5 free, and dropping items of weight 1, gives
 				// ceil(1.5) = 2.
-				int num2 = (int)Mathf.Ceil((weight - freeSpace) / weight2);
+				int dropCount = (int)Mathf.Ceil((weight - freeSpace) / weight2);
 				// The count is capped at what the player holds. Items that cannot make room at all
 				// are still offered with their full count.
-				if (num2 > GameManager.Instance.getOutfit(key))
+				if (dropCount > GameManager.Instance.getOutfit(key))
 				{
-					num2 = (int)GameManager.Instance.getOutfit(key);
+					dropCount = (int)GameManager.Instance.getOutfit(key);
 				}
-				if (num2 > 0)
+				if (dropCount > 0)
 				{
 					GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/eventBtn"));
 					gameObject2.name = key;
 					NGUIBtn component3 = gameObject2.GetComponent<NGUIBtn>();
 					component3.target = base.gameObject;
 					component3.message = "dropStuff";
-					gameObject2.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString(key) + " x" + num2;
+					gameObject2.GetComponentInChildren<UILabel>().text = GameManager.Instance.getString(key) + " x" + dropCount;
 					gameObject2.transform.parent = component2.transform;
 					gameObject2.transform.localScale = Vector3.one;
 					gameObject2.transform.localPosition = Vector3.zero;
-					component3.num = num2;
+					component3.num = dropCount;
 					gameObject2.AddComponent<UIDragScrollView>().scrollView = component2.transform.parent.GetComponent<UIScrollView>();
 				}
 			}
@@ -1403,8 +1400,8 @@ public class WorldScene : World
 		{
 			foreach (string key in eventBtn.cost.Keys)
 			{
-				float outfit2 = GameManager.Instance.getOutfit(key);
-				if (outfit2 < eventBtn.cost[key])
+				float owned = GameManager.Instance.getOutfit(key);
+				if (owned < eventBtn.cost[key])
 				{
 					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/lackofcost"));
 					gameObject.name = "lackofcost";
@@ -1490,20 +1487,20 @@ public class WorldScene : World
 		// Each nextScene entry maps a scene name to a threshold. The chosen scene is the one with
 		// the smallest threshold still above the random value.
 		float value = UnityEngine.Random.value;
-		string text = null;
-		foreach (string key2 in eventBtn.nextScene.Keys)
+		string chosen = null;
+		foreach (string scene in eventBtn.nextScene.Keys)
 		{
-			float num2 = eventBtn.nextScene[key2];
+			float threshold = eventBtn.nextScene[scene];
 			// For {a: 0.3, b: 1.0}, a roll of 0.2 picks a and a roll of 0.5 picks b. If every
-			// threshold is at or below the roll, text stays null.
-			if (value < num2 && (text == null || num2 < eventBtn.nextScene[text]))
+			// threshold is at or below the roll, chosen stays null.
+			if (value < threshold && (chosen == null || threshold < eventBtn.nextScene[chosen]))
 			{
-				text = key2;
+				chosen = scene;
 			}
 		}
-		if (text != null)
+		if (chosen != null)
 		{
-			loadScene(text);
+			loadScene(chosen);
 		}
 		else
 		{
@@ -1998,7 +1995,7 @@ public class WorldScene : World
 			miniFog.transform.parent.gameObject.SetActive(false);
 		}
 		// Uses the same formula as makeOneTile, so the camera starts centred on the player's tile.
-		cameraT.localPosition = new Vector3((float)World.curPos.x * World.TILE_SIZE - (float)(World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, (float)World.curPos.y * (0f - World.TILE_SIZE) + (float)(World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
+		cameraT.localPosition = new Vector3(World.curPos.x * World.TILE_SIZE - (World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, World.curPos.y * -World.TILE_SIZE + (World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
 		updateTile();
 		yield return null;
 		playerController.LateInit();
@@ -2116,7 +2113,7 @@ public class WorldScene : World
 		gameObject.transform.localScale = Vector3.one;
 		// Tiles are centred on the map middle, with y growing downward. With MAP_WIDTH 10 and tile
 		// x 0, the centre is at -5T + T/2, where W/2 is integer division.
-		gameObject.transform.localPosition = new Vector3((float)x * World.TILE_SIZE - (float)(World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, (float)y * (0f - World.TILE_SIZE) + (float)(World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
+		gameObject.transform.localPosition = new Vector3(x * World.TILE_SIZE - (World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, y * -World.TILE_SIZE + (World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f, 0f);
 		string text = (string)GameManager.Instance.map[x + y * World.MAP_WIDTH];
 		Tile component = gameObject.GetComponent<Tile>();
 		switch (text)
@@ -2209,7 +2206,7 @@ public class WorldScene : World
 	{
 		// Converts tile (x, y) into the same local layout makeOneTile uses, then scales it into
 		// world space to test against the camera rectangle.
-		Vector2 result = new Vector3((float)x * World.TILE_SIZE - (float)(World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, (float)y * (0f - World.TILE_SIZE) + (float)(World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f);
+		Vector2 result = new Vector3(x * World.TILE_SIZE - (World.MAP_WIDTH / 2) * World.TILE_SIZE + World.TILE_SIZE * 0.5f, y * -World.TILE_SIZE + (World.MAP_HEIGHT / 2) * World.TILE_SIZE - World.TILE_SIZE * 0.5f);
 		// The visible area is a 720x1280 screen plus three tiles of margin, scaled by the camera.
 		// Tiles just off screen stay built, so walking does not show blank edges.
 		float num = (720f + World.TILE_SIZE * 3f * TileGrid.parent.localScale.x) * cameraT.lossyScale.x;
@@ -2455,18 +2452,18 @@ public class WorldScene : World
 		if (foodMove >= num)
 		{
 			foodMove = 0;
-			long num2 = GameManager.Instance.getOutfit("cured meat");
-			num2--;
+			long meatLeft = GameManager.Instance.getOutfit("cured meat");
+			meatLeft--;
 			// The unit eaten now was the last one. Running out only warns; harm starts on the next
 			// interval.
-			if (num2 == 0)
+			if (meatLeft == 0)
 			{
 				notify("the meat has run out");
 				breathsound = true;
 			}
-			else if (num2 < 0)
+			else if (meatLeft < 0)
 			{
-				num2 = 0L;
+				meatLeft = 0L;
 				if (!starvation)
 				{
 					notify("starvation sets in");
@@ -2500,9 +2497,9 @@ public class WorldScene : World
 					breathsound = false;
 				}
 			}
-			// addOutfit takes a delta, so adding (new minus current) sets the meat count to num2
+			// addOutfit takes a delta, so adding (new minus current) sets the meat count to meatLeft
 			// exactly. It is clamped at 0 above.
-			GameManager.Instance.addOutfit("cured meat", num2 - GameManager.Instance.getOutfit("cured meat"), false);
+			GameManager.Instance.addOutfit("cured meat", meatLeft - GameManager.Instance.getOutfit("cured meat"), false);
 		}
 		int num3 = MOVES_PER_WATER;
 		num3 *= ((!GameManager.Instance.perks.ContainsKey("desert rat")) ? 1 : 2);
